@@ -246,6 +246,7 @@ namespace AppServerBridge
             // previous one.
             var client = new ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(valueA, valueB);
             com = client.Channel;
+            ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError) {
@@ -287,8 +288,8 @@ namespace AppServerBridge
             // DBNull is sent as a one-element array holding an empty string, the same convention
             // as AS_DataRequest; here the cast is inside the try, so a wrong type becomes a
             // COMException.
-            object[] arreglo = (pDataIN is System.DBNull) ? new object[]{""} : (object[]) pDataIN;
             try{
+                object[] arreglo = (pDataIN is System.DBNull) ? new object[]{""} : (object[]) pDataIN;
                 object[] resultado;
                 var retorno = com.Generic(arreglo, out resultado);
                 pDataOUT = resultado;
