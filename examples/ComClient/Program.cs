@@ -9,7 +9,7 @@ namespace ComClient
         static void Show(string call, object value)
         {
             var items = value as object[];
-            Console.WriteLine(call + ": " + (items == null ? value : "[" + items.Length + "]"));
+            Console.WriteLine(call + ": " + (value is DBNull ? "DBNull" : items == null ? value : "[" + items.Length + "]"));
             if (items != null)
                 foreach (var item in items)
                     Console.WriteLine("  " + item);
