@@ -231,9 +231,8 @@ namespace AppServerBridge
             // Set_Appserver, then replays the last login payload; both are empty until
             // Set_Appserver and ProgramLogin have run once.
             Set_Appserver(g_valueA, g_valueB);
-            // Only a login result of 1 counts as failure here, and the server's error text becomes
-            // the COM error; a communication or timeout during this login returns 0 and is treated
-            // as success.
+            // A login result of 1, including a communication or timeout failure during this
+            // login, becomes a COM error with the error text.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -242,8 +241,9 @@ namespace AppServerBridge
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Every call replaces the current channel with a new one and does not close the
-            // previous one.
+            // Every call replaces the current channel with a new one and aborts the previous one.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             var client = new ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(valueA, valueB);
             com = client.Channel;
             ((IClientChannel)com).Faulted += OnChannelFaulted;
@@ -267,16 +267,16 @@ namespace AppServerBridge
             }
             catch (CommunicationException e)
             {
-                // Connection failures during login do not throw; they return 0 with the exception
+                // Connection failures during login do not throw; they return 1 with the exception
                 // text in p_txtError and 0 in p_data_out instead of an array.
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e) {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -463,8 +463,8 @@ namespace AppServerBridge
             }
             catch(CommunicationException e)
             {
-                // Like ProgramLogin, Procesar reports connection failures through its out values
-                // and returns 0 instead of throwing or retrying.
+                // Procesar reports connection failures through its out values and returns 0
+                // instead of throwing or retrying.
                 pDataOut = 0;
                 pStError = e.Message;
                 return 0;

@@ -197,7 +197,7 @@ namespace AppServerBridge.Tests
             object dataOut;
             string error;
             LoseServer();
-            Assert.Equal(0, Login("ana", out dataOut, out error));
+            Assert.Equal(1, Login("ana", out dataOut, out error));
             Assert.Equal(0, dataOut);
             Assert.NotEmpty(error);
             LoseServer();
