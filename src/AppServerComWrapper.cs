@@ -223,28 +223,28 @@ namespace AppServerBridge
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         private void InicializaServer()
         {
             // Reconnection rebuilds the channel from the last endpoint values given to
             // Set_Appserver, then replays the last login payload; both are empty until
             // Set_Appserver and ProgramLogin have run once.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A login result of 1, including a communication or timeout failure during this
             // login, becomes a COM error with the error text.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Every call replaces the current channel with a new one and aborts the previous one.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            var client = new ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(valueA, valueB);
+            var client = new ServiceWrapper<AppServerBridge.ServiceReference.IAppServerService>(host, port);
             com = client.Channel;
             ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
