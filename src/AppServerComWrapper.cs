@@ -18,7 +18,7 @@ namespace AppServerBridge
         /// Inactivity text sent to the COM caller on timeouts, appended to the exception type name
         /// in place of the exception's own message.
         /// </summary>
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         #region IAppServer
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData) {
@@ -116,7 +116,7 @@ namespace AppServerBridge
             }
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -140,7 +140,7 @@ namespace AppServerBridge
             }
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -164,7 +164,7 @@ namespace AppServerBridge
             }
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -188,7 +188,7 @@ namespace AppServerBridge
             }
             catch (System.TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -210,7 +210,7 @@ namespace AppServerBridge
             }
             catch(TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + InactivityMessage);
             }
             catch(Exception e)
             {
@@ -299,10 +299,10 @@ namespace AppServerBridge
                 throw new COMException(e.Message);
             }
             catch (CommunicationException e) {
-                throw new COMException(e.GetType().FullName + Message);                
+                throw new COMException(e.GetType().FullName + InactivityMessage);                
             }
             catch (TimeoutException e) {
-                throw new COMException(e.GetType().FullName + Message);        
+                throw new COMException(e.GetType().FullName + InactivityMessage);        
             }
             catch (Exception e) {
                 throw new COMException(e.GetType().FullName + e.Message);        
@@ -318,10 +318,10 @@ namespace AppServerBridge
 			    throw new COMException(e.Message);
             }
 		    catch (CommunicationException e) {
-			    throw new COMException(e.GetType().FullName + "  " + Message);
+			    throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
 		    catch (TimeoutException e) {
-			    throw new COMException(e.GetType().FullName + "  " + Message);
+			    throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
 		    catch (Exception e) {
 			    throw new COMException(e.GetType().FullName + "  " + e.Message);
@@ -336,10 +336,10 @@ namespace AppServerBridge
                 throw new COMException(e.Message);
             }
             catch (CommunicationException e) {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException e) {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e) {
                 throw new COMException(e.GetType().FullName + "  " + e.Message);
@@ -360,11 +360,11 @@ namespace AppServerBridge
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -383,10 +383,10 @@ namespace AppServerBridge
                 throw new COMException(e.Message);
             }
             catch (CommunicationException e) {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException e) {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e) {
                 throw new COMException(e.GetType().FullName + "  " + e.Message);
@@ -402,10 +402,10 @@ namespace AppServerBridge
                 throw new COMException(e.Message);
             }
             catch (CommunicationException e) {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException e) {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e) {
                 throw new COMException(e.GetType().FullName + "  " + e.Message);
