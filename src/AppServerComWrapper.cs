@@ -311,8 +311,7 @@ namespace AppServerBridge
         
         public System.DateTime BuscarFechaServidor() {
 		    try {
-                var resultado = com.BuscarFechaServidor();
-                return resultado;
+                return com.BuscarFechaServidor();
             }
 		    catch (FaultException e) {
 			    throw new COMException(e.Message);
@@ -376,8 +375,7 @@ namespace AppServerBridge
             try
             {
                 object[] arrPrograma = (object[])pDataIN;
-                var retorno = com.GenerarRMT(arrPrograma);                
-                return retorno;
+                return com.GenerarRMT(arrPrograma);
             }
             catch (FaultException e) {
                 throw new COMException(e.Message);
